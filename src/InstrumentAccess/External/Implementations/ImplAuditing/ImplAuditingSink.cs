@@ -1,0 +1,9 @@
+using System.ComponentModel.Composition;
+using ThermoFisher.Foundation.NativeMethods.Win32;
+
+namespace ThermoFisher.Xcalibur.Service.ImplAuditing
+{
+	public class ImplAuditingSink
+	{
+	}
+}
