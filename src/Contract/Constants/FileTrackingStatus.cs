@@ -1,0 +1,9 @@
+namespace ThermoFisher.Xcalibur.Service.Contract.Constants
+{
+	public enum FileTrackingStatus
+	{
+		Created,
+		Modified,
+		Deleted,
+	}
+}
