@@ -14,6 +14,7 @@ namespace ThermoFisher.Foundation.Auditing.CFRUtil
 		private const string DatabaseServiceName = "DaltelixDatabaseService";
 		private const string EventsFile = "events.txt";
 		private const string DataSetsFile = "datasets.txt";
+		private const string NotRunningError = "The audit database service is not running.";
 		private readonly DBEventCollection _events = new DBEventCollection();
 		private readonly DBHistoryCollection _history = new DBHistoryCollection();
 		private readonly DBFileTrackingCollection _fileTracking = new DBFileTrackingCollection();
@@ -51,7 +52,7 @@ namespace ThermoFisher.Foundation.Auditing.CFRUtil
 		{
 			if (!IsDBServiceRunning())
 			{
-				_lastError = "The audit database service is not running.";
+				_lastError = NotRunningError;
 				return -1;
 			}
 			if (_registered)
@@ -138,7 +139,7 @@ namespace ThermoFisher.Foundation.Auditing.CFRUtil
 
 		private bool IsReady()
 		{
-			_lastError = !IsDBServiceRunning() ? "The audit database service is not running."
+			_lastError = !IsDBServiceRunning() ? NotRunningError
 				: !_registered ? "No application session is registered." : string.Empty;
 			return _lastError.Length == 0;
 		}
