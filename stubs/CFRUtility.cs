@@ -187,7 +187,7 @@ namespace ThermoFisher.Foundation.Auditing.CFRUtil
 
 		private static void Append(string fileName, IEnumerable<string[]> records)
 		{
-			File.AppendAllLines(Path.Combine(Store, fileName), records.Select(fields => string.Join("\t", fields)).ToList());
+			File.AppendAllLines(Path.Combine(Store, fileName), records.Select(fields => string.Join("\t", fields)));
 		}
 
 		private static string Time(DateTime time) => time.ToString("yyyy-MM-dd HH:mm:ss");
