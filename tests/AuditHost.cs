@@ -38,6 +38,8 @@ namespace ThermoFisher.Xcalibur.Service.ImplAuditing.Tests
 
 		public ISecurityCheckProvider Security => _container.GetExportedValue<ISecurityCheckProvider>();
 
+		public IAuditingProvider Provider => _container.GetExportedValue<IAuditingProvider>();
+
 		/// <summary>
 		/// Gets the records of a store file, each split into its fields.
 		/// </summary>

@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using ThermoFisher.Xcalibur.Localization;
+using ThermoFisher.Xcalibur.Service.Contract;
 using ThermoFisher.Xcalibur.Service.Contract.Constants;
 using ThermoFisher.Xcalibur.Service.Contract.DataModel.Auditing;
 using Xunit;
@@ -44,6 +46,20 @@ namespace ThermoFisher.Xcalibur.Service.ImplAuditing.Tests
 		}
 
 		[Fact]
+		public void EventsLoggedOnAnAlreadyRegisteredSession_StandInTheStore()
+		{
+			using var host = new AuditHost();
+			var provider = DispatchProxy.Create<IAuditingProvider, RegisteredSessionProvider>();
+			((RegisteredSessionProvider)provider).Provider = host.Provider;
+			var manager = new AuditTrailManager(provider);
+
+			Assert.True(manager.LogEventRecordAndCommit("Run started"));
+			Assert.True(manager.LogEventRecordsAndCommit(new[] { Tuple.Create("Run stopped", "", "") }));
+
+			Assert.Equal(new[] { "Run started", "Run stopped" }, host.Records("events.txt").Select(fields => fields[6]));
+		}
+
+		[Fact]
 		public void LogSystemEvent_WritesAtOnce()
 		{
 			using var host = new AuditHost();
@@ -68,6 +84,17 @@ namespace ThermoFisher.Xcalibur.Service.ImplAuditing.Tests
 
 			// file name, path, instance, item, change type, old value, new value, old row, new row
 			Assert.Equal(new[] { "method.meth", "/data", "", "Flow", "Method", "5", "6", "NA", "NA" }, host.Records("history.txt").Single().Skip(6).Take(9));
+		}
+
+		[Fact]
+		public void HistoryRecordOfOneChange_CarriesItsTime()
+		{
+			using var host = new AuditHost();
+
+			Assert.Equal(0, host.Provider.AddHistoryRecords("1", "2", "Volume", "Method", "NA", "NA", "", "", "", "", ""));
+			Assert.Equal(0, host.Provider.CommitHistory("a.meth", "/data"));
+
+			Assert.InRange(DateTime.Parse(host.Records("history.txt").Single()[0]), DateTime.Now.AddMinutes(-1), DateTime.Now);
 		}
 
 		[Fact]
@@ -140,6 +167,17 @@ namespace ThermoFisher.Xcalibur.Service.ImplAuditing.Tests
 			Assert.Throws<ArgumentNullException>(() => host.Manager.LogHistoryRecords(null));
 			Assert.Throws<ArgumentNullException>(() => host.Manager.LogFileTracking(" ", FileTrackingStatus.Created));
 			Assert.True(host.Manager.LogHistoryRecords(new HistoryRecord[0]));
+		}
+
+		/// <summary>
+		/// Hands out the host's provider, whose session is already registered, as its own clone.
+		/// </summary>
+		public class RegisteredSessionProvider : DispatchProxy
+		{
+			public IAuditingProvider Provider { get; set; }
+
+			protected override object Invoke(MethodInfo targetMethod, object[] args)
+				=> targetMethod.Name == nameof(IAuditingProvider.Clone) ? this : targetMethod.Invoke(Provider, args);
 		}
 
 		private static AuditItem Item(string data, string itemChanged) => new AuditItem { Data = data, ItemChanged = itemChanged, Type = "Method" };

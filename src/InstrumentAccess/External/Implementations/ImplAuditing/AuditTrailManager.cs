@@ -80,9 +80,8 @@ namespace ThermoFisher.Xcalibur.Service.ImplAuditing
 			}
 			else if (retVal == CFRSessionErrorCode.MsgSessionAlreadyRegistered)
 			{
-				//  if session is already registered return success
-				ErrorMessage = string.Empty;
-				return true;
+				//  if session is already registered, log on it
+				return ExecuteAuditTrailOperation(auditProvider, () => auditProvider.AddEventRecords(events, useResponse, comment) == 0 && auditProvider.CommitEvent() == 0 ? 0 : -1, true, this);
 			}
 
 			string errMessage = string.Empty;
@@ -112,9 +111,8 @@ namespace ThermoFisher.Xcalibur.Service.ImplAuditing
             }
             else if (retVal == CFRSessionErrorCode.MsgSessionAlreadyRegistered)
 			{
-                //  if session is already registered return success
-                ErrorMessage = string.Empty;
-                return true;
+                //  if session is already registered, log on it
+                return ExecuteAuditTrailOperation(auditProvider, () => auditProvider.AddEventRecords(records) == 0 && auditProvider.CommitEvent() == 0 ? 0 : -1, true, this);
             }
 
             string errMessage = string.Empty;

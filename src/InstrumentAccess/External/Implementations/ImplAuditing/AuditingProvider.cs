@@ -100,6 +100,7 @@ namespace ThermoFisher.Xcalibur.Service.ImplAuditing
 			var historyCollection = new DBItems.DBHistoryCollection();
 			DBItems.DBHistoryRecord history1 = new DBItems.DBHistoryRecord
 			{
+				DateTime = DateTime.Now,
 				ItemChanged = itemChanged ?? string.Empty,
 				ChangeType = changeType ?? string.Empty,
 				OldValue = oldValue ?? string.Empty,
