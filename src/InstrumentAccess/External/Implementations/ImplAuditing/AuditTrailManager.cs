@@ -74,13 +74,9 @@ namespace ThermoFisher.Xcalibur.Service.ImplAuditing
 				ErrorMessage = AuditTrailStrings.AuditFailureWhileLoggingEvents;
 				return false;
 			}
-			if (retVal == CFRSessionErrorCode.LogSessionOk)
+			//  an already registered session is logged on as well
+			if (retVal == CFRSessionErrorCode.LogSessionOk || retVal == CFRSessionErrorCode.MsgSessionAlreadyRegistered)
 			{
-				return ExecuteAuditTrailOperation(auditProvider, () => auditProvider.AddEventRecords(events, useResponse, comment) == 0 && auditProvider.CommitEvent() == 0 ? 0 : -1, true, this);
-			}
-			else if (retVal == CFRSessionErrorCode.MsgSessionAlreadyRegistered)
-			{
-				//  if session is already registered, log on it
 				return ExecuteAuditTrailOperation(auditProvider, () => auditProvider.AddEventRecords(events, useResponse, comment) == 0 && auditProvider.CommitEvent() == 0 ? 0 : -1, true, this);
 			}
 
@@ -105,13 +101,9 @@ namespace ThermoFisher.Xcalibur.Service.ImplAuditing
                 ErrorMessage = AuditTrailStrings.AuditFailureWhileLoggingEvents;
 				return false;
 			}            
-            if (retVal == CFRSessionErrorCode.LogSessionOk)
+            //  an already registered session is logged on as well
+            if (retVal == CFRSessionErrorCode.LogSessionOk || retVal == CFRSessionErrorCode.MsgSessionAlreadyRegistered)
             {
-                return ExecuteAuditTrailOperation(auditProvider, () => auditProvider.AddEventRecords(records) == 0 && auditProvider.CommitEvent() == 0 ? 0 : -1, true, this);
-            }
-            else if (retVal == CFRSessionErrorCode.MsgSessionAlreadyRegistered)
-			{
-                //  if session is already registered, log on it
                 return ExecuteAuditTrailOperation(auditProvider, () => auditProvider.AddEventRecords(records) == 0 && auditProvider.CommitEvent() == 0 ? 0 : -1, true, this);
             }
 
