@@ -164,10 +164,10 @@ namespace ThermoFisher.Xcalibur.Service.ImplAuditing
 			return ExecuteAuditTrailOperation(_auditingProvider, () => _auditingProvider.DiscardAll(), _isCfr21Part11On, this);
 		}
 
-		public ThermoFisher.Xcalibur.Service.Contract.DataModel.Auditing.HistoryRecord[] ProduceHistoryDiffList(ReadOnlyCollection<AuditItem> oldItems, ReadOnlyCollection<AuditItem> newItems)
+		public HistoryRecord[] ProduceHistoryDiffList(ReadOnlyCollection<AuditItem> oldItems, ReadOnlyCollection<AuditItem> newItems)
 		{
 			var recordCount = oldItems.Count;
-			var historyRecords = new List<ThermoFisher.Xcalibur.Service.Contract.DataModel.Auditing.HistoryRecord>();
+			var historyRecords = new List<HistoryRecord>();
 			for (var i = 0; i < recordCount; i++)
 			{
 				var oldItem = oldItems[i];
@@ -241,9 +241,9 @@ namespace ThermoFisher.Xcalibur.Service.ImplAuditing
 			return !errors.HasError;
 		}
 
-		private ThermoFisher.Xcalibur.Service.Contract.DataModel.Auditing.HistoryRecord CreateDefaultHistoryRecord()
+		private HistoryRecord CreateDefaultHistoryRecord()
 		{
-			return new ThermoFisher.Xcalibur.Service.Contract.DataModel.Auditing.HistoryRecord
+			return new HistoryRecord
 			{
 				OldRow = string.Empty,
 				NewRow = string.Empty,
