@@ -40,7 +40,7 @@ namespace ThermoFisher.Xcalibur.Service.ImplAuditing
 
 		public int GetDbDatasetNames(out List<string> names)
 		{
-			names = new List<string>() {};
+			names = new List<string>();
 			var dsNames = new DBItems.ThermoXcaliburList {null};
 
 			long lifeTimeMillisecond = 0;
@@ -98,7 +98,7 @@ namespace ThermoFisher.Xcalibur.Service.ImplAuditing
 		public int AddHistoryRecords(string oldValue, string newValue, string itemChanged, string changeType, string oldRow, string newRow, string userLabel1, string userLabel2, string userLabel3, string userLabel4, string userLabel5)
 		{
 			var historyCollection = new DBItems.DBHistoryCollection();
-			DBItems.DBHistoryRecord history1 = new DBItems.DBHistoryRecord
+			DBItems.DBHistoryRecord history = new DBItems.DBHistoryRecord
 			{
 				DateTime = DateTime.Now,
 				ItemChanged = itemChanged ?? string.Empty,
@@ -119,7 +119,7 @@ namespace ThermoFisher.Xcalibur.Service.ImplAuditing
                 UserData5 = string.IsNullOrWhiteSpace(userLabel5) ? string.Empty : userLabel5,
 			};
 
-			historyCollection.Add(history1);
+			historyCollection.Add(history);
 			return _cfrUtility?.AddHistoryRecords(historyCollection, historyCollection.Count) ?? -1;
 		}
 
@@ -148,20 +148,20 @@ namespace ThermoFisher.Xcalibur.Service.ImplAuditing
 
 		public int AddFileTrackingRecord(string fullFilename, FileTrackingStatus fileStatus, string comments = "")
 		{
-			var myRecords = new DBItems.DBFileTrackingCollection();
-			var record1 = new DBItems.DBFileTrackingRecord();
-			record1.UserName = _userName;
-			record1.UserFullName = _userFullName;
-			record1.ComputerName = _computerName;
-			record1.ApplicationName = _appName;
-			record1.DataSetName = DatasetName;
-			record1.FileName = Path.GetFileName(fullFilename);
-			record1.FilePath = Path.GetDirectoryName(fullFilename) + "\\";
-			record1.DateTime = DateTime.Now;
-			record1.FileStatusLong = (long)fileStatus;
-			record1.Comments = string.IsNullOrWhiteSpace(comments) ? string.Empty : comments;
-			myRecords.Add(record1);
-			return _cfrUtility?.AddFileTrackingRecord(myRecords) ?? -1;
+			var records = new DBItems.DBFileTrackingCollection();
+			var record = new DBItems.DBFileTrackingRecord();
+			record.UserName = _userName;
+			record.UserFullName = _userFullName;
+			record.ComputerName = _computerName;
+			record.ApplicationName = _appName;
+			record.DataSetName = DatasetName;
+			record.FileName = Path.GetFileName(fullFilename);
+			record.FilePath = Path.GetDirectoryName(fullFilename) + "\\";
+			record.DateTime = DateTime.Now;
+			record.FileStatusLong = (long)fileStatus;
+			record.Comments = string.IsNullOrWhiteSpace(comments) ? string.Empty : comments;
+			records.Add(record);
+			return _cfrUtility?.AddFileTrackingRecord(records) ?? -1;
 		}
 
 		public int CommitEvent() => _cfrUtility?.CommitEvent() ?? -1;
@@ -189,16 +189,16 @@ namespace ThermoFisher.Xcalibur.Service.ImplAuditing
 
 		private DBItems.DBEventCollection CreateDbEventCollection(string events, string useResponse, string comment)
 		{
-			var r = new DBItems.DBEventRecord();
-			var c = new DBItems.DBEventCollection();
+			var record = new DBItems.DBEventRecord();
+			var eventCollection = new DBItems.DBEventCollection();
 
-			r.DataSetName = DatasetName;
-			r.ApplicationName = _appName;
-			r.Event = events;
-			r.UserResponse = useResponse;
-            r.Comments = comment;
-            c.Add(r);
-			return c;
+			record.DataSetName = DatasetName;
+			record.ApplicationName = _appName;
+			record.Event = events;
+			record.UserResponse = useResponse;
+            record.Comments = comment;
+            eventCollection.Add(record);
+			return eventCollection;
 		}
 
 		private DBItems.DBEventCollection CreateDbEventCollection(IReadOnlyList<Tuple<string, string, string>> records)
